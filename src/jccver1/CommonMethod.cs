@@ -71,11 +71,17 @@ namespace jccver1
                 return;
             }
 
-            // Init returning 0 is the success case checked here. Any other value leaves
-            // hamlogdll_ok unchanged.
-            if (TurboHamlog.HamlogDLL.Init() == 0)
+            // Init returning 0 is the success case checked here. Any other value, or a missing
+            // DLL, leaves hamlogdll_ok unchanged, and Htcall then says the DLL is not usable.
+            try
             {
-                hamlogdll_ok = true;
+                if (TurboHamlog.HamlogDLL.Init() == 0)
+                {
+                    hamlogdll_ok = true;
+                }
+            }
+            catch (DllNotFoundException)
+            {
             }
 
             KenCodeList = Kencodemake();
