@@ -176,12 +176,12 @@ namespace jccver1.Tests
         {
             Kaku("LogList.csv");
             CommonMethod.LoadDataCsv();
-            CommonMethod.Syuyaku("3.5", "CW");     // 4 に丸めて 3-4
-            CommonMethod.Syuyaku("28.5", "SSB");   // 偶数への丸めで 28
+            CommonMethod.Syuyaku("2.6", "CW");     // 3 に丸めて 3-4 の行
+            CommonMethod.Syuyaku("2.5", "SSB");    // 偶数への丸めで 2、1-2 の行
             CommonMethod.Syuyaku("9.0", "CW");     // どの行にも入らない
             CommonMethod.Syuyaku("7.1", "cw");     // モード名は大文字だけ
             Assert.Equal(1, CommonMethod.SyuKei[1, 2]);
-            Assert.Equal(1, CommonMethod.SyuKei[8, 3]);
+            Assert.Equal(1, CommonMethod.SyuKei[0, 3]);
             Assert.Equal(2, Enumerable.Range(0, 13).Sum(i => Enumerable.Range(2, 5).Sum(j => CommonMethod.SyuKei[i, j])));
         }
     }
