@@ -6,7 +6,6 @@ namespace jccver1
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Windows.Forms;
-    using jccver1;
     using TurboHamlog;
 
     /// <summary>
@@ -270,7 +269,6 @@ namespace jccver1
                     // A frequency that does not parse leaves h at 0. It then falls in no band row,
                     // because the lowest bound is 1.
                     double.TryParse(hStr, out h);
-                    var hTtValue = Convert.ToInt32(h);
 
 
 
@@ -280,7 +278,7 @@ namespace jccver1
                     {
                         foreach (string s in alphabets)
                         {
-                            hJcode = hJcode.Replace(s.ToString(), "");
+                            hJcode = hJcode.Replace(s, "");
                         }
                     }
 
@@ -297,7 +295,6 @@ namespace jccver1
                         Jcckensu++;
                     }
 
-                    var data_type = GetCategory(hJcode);
 
 
                     // 登録済　JCC/JCG/特別記念局のコードリストを参照…ヒット処理
@@ -444,8 +441,7 @@ namespace jccver1
                 if (v.CFMCount >= 1)
                 {
                     JCCCOunt += 1;
-                    var temp = v.kenCode;
-                    groups.Find(x => (x.parentCode == temp)).KenCount += 1;
+                    groups.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                 }
             }
 
@@ -455,8 +451,7 @@ namespace jccver1
                 if (v.CFMCount >= 1)
                 {
                     JCGCOunt += 1;
-                    var temp = v.kenCode;
-                    groups.Find(x => (x.parentCode == temp)).KenCount += 1;
+                    groups.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                 }
             }
 
@@ -466,8 +461,7 @@ namespace jccver1
                 if (v.CFMCount >= 1)
                 {
                     TOKUCOunt += 1;
-                    var temp = v.kenCode;
-                    groups.Find(x => (x.parentCode == temp)).KenCount += 1;
+                    groups.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                 }
             }
         }
@@ -599,7 +593,6 @@ namespace jccver1
                                     // 周波数を数値に変換
                                     double h = 0;
                                     double.TryParse(hStr, out h);
-                                    var hTmValue = Convert.ToInt32(h);
 
 
                                     // JCCコードの切り出し
@@ -608,7 +601,7 @@ namespace jccver1
                                     {
                                         foreach (string s in alphabets)
                                         {
-                                            hJcode = hJcode.Replace(s.ToString(), "");
+                                            hJcode = hJcode.Replace(s, "");
                                         }
                                     }
 
@@ -628,7 +621,6 @@ namespace jccver1
 
 
 
-                                    var data_type = GetCategory(hJcode);
 
 
                                     // 登録済　JCC/JCG/特別記念局のコードリストを参照…ヒット処理
@@ -773,8 +765,7 @@ namespace jccver1
                                     if (v.CFMCount >= 1)
                                     {
                                         JCCCOunt += 1;
-                                        var temp = v.kenCode;
-                                        KenCodeList.Find(x => (x.parentCode == temp)).KenCount += 1;
+                                        KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                                     }
                                 }
 
@@ -784,8 +775,7 @@ namespace jccver1
                                     if (v.CFMCount >= 1)
                                     {
                                         JCGCOunt += 1;
-                                        var temp = v.kenCode;
-                                        KenCodeList.Find(x => (x.parentCode == temp)).KenCount += 1;
+                                        KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                                     }
                                 }
 
@@ -795,8 +785,7 @@ namespace jccver1
                                     if (v.CFMCount >= 1)
                                     {
                                         TOKUCOunt += 1;
-                                        var temp = v.kenCode;
-                                        KenCodeList.Find(x => (x.parentCode == temp)).KenCount += 1;
+                                        KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                                     }
                                 }
 

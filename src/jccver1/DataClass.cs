@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Dynamic;
 using System.Linq;
-using jccver1;
 
 namespace jccver1
 {
