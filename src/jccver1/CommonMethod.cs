@@ -570,241 +570,238 @@ namespace jccver1
             {
                 if (ChizForm.datafile_path != "")
                 {
-                    if (ChizForm.datafile_path != "")
+                    // HDBを開く
+                    if (TurboHamlog.HamlogDLL.HamlogOpen(0, ChizForm.datafile_path, 0) == 0)
                     {
-                        // HDBを開く
-                        if (TurboHamlog.HamlogDLL.HamlogOpen(0, ChizForm.datafile_path, 0) == 0)
+                        try
                         {
-                            try
+                            // 件数の取得
+                            int cnt = TurboHamlog.HamlogDLL.dbf_rcount(0, true); //true=現在のデータだけ
+                            for (int i = 1; i <= cnt; i++)
                             {
-                                // 件数の取得
-                                int cnt = TurboHamlog.HamlogDLL.dbf_rcount(0, true); //true=現在のデータだけ
-                                for (int i = 1; i <= cnt; i++)
+
+                                var jj = TurboHamlog.HamlogDLL.Read(0, i, 0);
+
+                                string hStr = jj.Freq;
+                                string hMode = jj.Mode;
+                                var hJcode = jj.Code;
+                                string hQsl = jj.QSL;
+
+                                // ================================
+                                // 周波数を数値に変換
+                                double h = 0;
+                                double.TryParse(hStr, out h);
+
+
+                                // JCCコードの切り出し
+                                // 6桁で数字以外を含む場合は英字と空白を除去
+                                if (hJcode.Length == 6 && !Regex.IsMatch(hJcode, @"^[0-9]{6}$"))
                                 {
-
-                                    var jj = TurboHamlog.HamlogDLL.Read(0, i, 0);
-
-                                    string hStr = jj.Freq;
-                                    string hMode = jj.Mode;
-                                    var hJcode = jj.Code;
-                                    string hQsl = jj.QSL;
-
-                                    // ================================
-                                    // 周波数を数値に変換
-                                    double h = 0;
-                                    double.TryParse(hStr, out h);
-
-
-                                    // JCCコードの切り出し
-                                    // 6桁で数字以外を含む場合は英字と空白を除去
-                                    if (hJcode.Length == 6 && !Regex.IsMatch(hJcode, @"^[0-9]{6}$"))
+                                    foreach (string s in alphabets)
                                     {
-                                        foreach (string s in alphabets)
-                                        {
-                                            hJcode = hJcode.Replace(s, "");
-                                        }
+                                        hJcode = hJcode.Replace(s, "");
+                                    }
+                                }
+
+
+
+
+                                // コードが空の件数
+                                if (hJcode == "")
+                                {
+                                    Jcckensu++;
+                                }
+
+                                // Frequencyの集計振り分け
+                                AppDefine.FrequencyEnum EFrequency = AppDefine.AnalyzeFrequery(h);
+                                // RadioWaveの集計振り分け
+                                AppDefine.RadioWaveTypeEnum ERadioWave = AppDefine.ConvertRadioWaveType(hMode);
+
+
+
+
+
+                                // 登録済　JCC/JCG/特別記念局のコードリストを参照…ヒット処理
+                                var tempdata = JCCdata.Find(x => x.code == hJcode);
+                                if (tempdata != null)
+                                {
+                                    // 無ければ、Countsに履歴作る
+                                    if (tempdata.Counts.Exists(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave) == false)
+                                    {
+                                        tempdata.Counts.Add(new CountClass(EFrequency, ERadioWave));
                                     }
 
 
+                                    var countdata = tempdata.Counts.Find(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave);
 
 
-                                    // コードが空の件数
-                                    if (hJcode == "")
+                                    // QSL記号の参照
+                                    var flgdata = Qsrset.Find(x => x.Kigo == hQsl);
+                                    if (flgdata != null)
                                     {
-                                        Jcckensu++;
-                                    }
-
-                                    // Frequencyの集計振り分け
-                                    AppDefine.FrequencyEnum EFrequency = AppDefine.AnalyzeFrequery(h);
-                                    // RadioWaveの集計振り分け
-                                    AppDefine.RadioWaveTypeEnum ERadioWave = AppDefine.ConvertRadioWaveType(hMode);
-
-
-
-
-
-                                    // 登録済　JCC/JCG/特別記念局のコードリストを参照…ヒット処理
-                                    var tempdata = JCCdata.Find(x => x.code == hJcode);
-                                    if (tempdata != null)
-                                    {
-                                        // 無ければ、Countsに履歴作る
-                                        if (tempdata.Counts.Exists(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave) == false)
+                                        // QSLの記号の確認とフラグ立て
+                                        switch (flgdata.Flg)
                                         {
-                                            tempdata.Counts.Add(new CountClass(EFrequency, ERadioWave));
+                                            case "---":
+                                                break;
+                                            case "CFM":
+                                                countdata.CFMCount += 1;
+
+                                                // 周波数ごとの集計
+                                                Syuyaku(hStr, hMode);
+                                                CFMkensu++;
+                                                break;
+                                            case "WKD":
+                                                countdata.WKDCount += 1;
+                                                WKDkensu++;
+                                                break;
+                                            default:
+                                                break;
                                         }
-
-
-                                        var countdata = tempdata.Counts.Find(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave);
-
-
-                                        // QSL記号の参照
-                                        var flgdata = Qsrset.Find(x => x.Kigo == hQsl);
-                                        if (flgdata != null)
+                                    }
+                                    else
+                                    {
+                                        // QSLの記号が存在しない場合の処理
+                                        if (msgflg == 0)
                                         {
-                                            // QSLの記号の確認とフラグ立て
-                                            switch (flgdata.Flg)
+                                            MessageBox.Show(@"TurboHAMLOGデータのQSL欄に未登録の記号パターンが見つかりました" + Environment.NewLine +
+                                              "再設定が必要です" + Environment.NewLine +
+                                              "QSLsetH.csvを削除後に再起動するとQSL設定画面が開きます", "未登録のQSL記号について");
+                                            msgflg = 1;
+                                        }
+                                    }
+                                }
+
+
+                                // GCC(ゴルゴ）の処理
+                                if (SetteiForm.GCflg == "gc")
+                                {
+                                    // 6桁の場合は、先頭4桁のJCCにも加算する
+                                    if (hJcode.Length == 6)
+                                    {
+                                        string charJCC = hJcode.Substring(0, 4);
+
+                                        var tempdata2 = JCCdata.Find(x => x.code == charJCC);
+                                        if (tempdata2 != null)
+                                        {
+                                            // 無ければ、Countsに履歴作る
+                                            if (tempdata2.Counts.Exists(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave) == false)
                                             {
-                                                case "---":
-                                                    break;
-                                                case "CFM":
-                                                    countdata.CFMCount += 1;
-
-                                                    // 周波数ごとの集計
-                                                    Syuyaku(hStr, hMode);
-                                                    CFMkensu++;
-                                                    break;
-                                                case "WKD":
-                                                    countdata.WKDCount += 1;
-                                                    WKDkensu++;
-                                                    break;
-                                                default:
-                                                    break;
+                                                tempdata2.Counts.Add(new CountClass(EFrequency, ERadioWave));
                                             }
-                                        }
-                                        else
-                                        {
-                                            // QSLの記号が存在しない場合の処理
-                                            if (msgflg == 0)
+
+
+                                            var countdata2 = tempdata2.Counts.Find(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave);
+
+                                            // QSL記号の参照
+                                            var flgdata2 = Qsrset.Find(x => x.Kigo == hQsl);
+                                            if (flgdata2 != null)
                                             {
-                                                MessageBox.Show(@"TurboHAMLOGデータのQSL欄に未登録の記号パターンが見つかりました" + Environment.NewLine +
-                                                  "再設定が必要です" + Environment.NewLine +
-                                                  "QSLsetH.csvを削除後に再起動するとQSL設定画面が開きます", "未登録のQSL記号について");
-                                                msgflg = 1;
-                                            }
-                                        }
-                                    }
-
-
-                                    // GCC(ゴルゴ）の処理
-                                    if (SetteiForm.GCflg == "gc")
-                                    {
-                                        // 6桁の場合は、先頭4桁のJCCにも加算する
-                                        if (hJcode.Length == 6)
-                                        {
-                                            string charJCC = hJcode.Substring(0, 4);
-
-                                            var tempdata2 = JCCdata.Find(x => x.code == charJCC);
-                                            if (tempdata2 != null)
-                                            {
-                                                // 無ければ、Countsに履歴作る
-                                                if (tempdata2.Counts.Exists(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave) == false)
+                                                // QSLの記号の確認とフラグ立て
+                                                switch (flgdata2.Flg)
                                                 {
-                                                    tempdata2.Counts.Add(new CountClass(EFrequency, ERadioWave));
-                                                }
-
-
-                                                var countdata2 = tempdata2.Counts.Find(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave);
-
-                                                // QSL記号の参照
-                                                var flgdata2 = Qsrset.Find(x => x.Kigo == hQsl);
-                                                if (flgdata2 != null)
-                                                {
-                                                    // QSLの記号の確認とフラグ立て
-                                                    switch (flgdata2.Flg)
-                                                    {
-                                                        case "---":
-                                                            break;
-                                                        case "CFM":
-                                                            countdata2.CFMCount += 1;
-                                                            break;
-                                                        case "WKD":
-                                                            countdata2.WKDCount += 1;
-                                                            break;
-                                                        default:
-                                                            break;
-                                                    }
+                                                    case "---":
+                                                        break;
+                                                    case "CFM":
+                                                        countdata2.CFMCount += 1;
+                                                        break;
+                                                    case "WKD":
+                                                        countdata2.WKDCount += 1;
+                                                        break;
+                                                    default:
+                                                        break;
                                                 }
                                             }
                                         }
                                     }
-
-                                    // 総数として加算
-                                    Soukensu++;
-
-                                }
-                                // データ加工終了 … 条件に従ってソート
-                                JCCdata.Sort((a, b) =>
-                                {
-                                    var scmp = b.CFMCount.CompareTo(a.CFMCount);
-                                    if (scmp != 0)
-                                    {
-                                        return scmp;
-                                    }
-                                    scmp = b.WKDCount.CompareTo(a.WKDCount);
-                                    if (scmp != 0)
-                                    {
-                                        return scmp;
-                                    }
-
-                                    return a.code.CompareTo(b.code);
-                                });
-
-
-                                // 都道府県ごとの達成チェック
-                                for (var i = 1; i <= 47; i++)
-                                {
-                                    if (JCCdata.Find(x => (x.kenCode == i) && (x.CFMCount == 0)) == null)
-                                    {
-                                        // 全て確認済みの県にフラグを立てる
-                                        KenCodeList.Find(x => x.parentCode == i).Flg = 1;
-                                    }
                                 }
 
-
-                                // 種別ごとの集計
-                                JCCCOunt = 0;
-                                JCCkazu = 0;
-                                JCGCOunt = 0;
-                                JCGkazu = 0;
-                                TOKUCOunt = 0;
-                                TOKUkazu = 0;
-
-                                foreach (var v in JCCdata.FindAll(x => x.Category == DataClassC.CategoryEnum.JCC))
-                                {
-                                    JCCkazu++;
-                                    if (v.CFMCount >= 1)
-                                    {
-                                        JCCCOunt += 1;
-                                        KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
-                                    }
-                                }
-
-                                foreach (var v in JCCdata.FindAll(x => x.Category == DataClassC.CategoryEnum.JCG))
-                                {
-                                    JCGkazu++;
-                                    if (v.CFMCount >= 1)
-                                    {
-                                        JCGCOunt += 1;
-                                        KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
-                                    }
-                                }
-
-                                foreach (var v in JCCdata.FindAll(x => x.Category == DataClassC.CategoryEnum.Toku))
-                                {
-                                    TOKUkazu++;
-                                    if (v.CFMCount >= 1)
-                                    {
-                                        TOKUCOunt += 1;
-                                        KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
-                                    }
-                                }
+                                // 総数として加算
+                                Soukensu++;
 
                             }
-                            catch (TurboHamlog.HamlogDLLException e)
+                            // データ加工終了 … 条件に従ってソート
+                            JCCdata.Sort((a, b) =>
                             {
-                                // 例外処理
-                                MessageBox.Show("失敗(" + e.Message + ")");
+                                var scmp = b.CFMCount.CompareTo(a.CFMCount);
+                                if (scmp != 0)
+                                {
+                                    return scmp;
+                                }
+                                scmp = b.WKDCount.CompareTo(a.WKDCount);
+                                if (scmp != 0)
+                                {
+                                    return scmp;
+                                }
 
+                                return a.code.CompareTo(b.code);
+                            });
+
+
+                            // 都道府県ごとの達成チェック
+                            for (var i = 1; i <= 47; i++)
+                            {
+                                if (JCCdata.Find(x => (x.kenCode == i) && (x.CFMCount == 0)) == null)
+                                {
+                                    // 全て確認済みの県にフラグを立てる
+                                    KenCodeList.Find(x => x.parentCode == i).Flg = 1;
+                                }
                             }
 
-                            // HDBのOpenに対するClose処理。
-                            TurboHamlog.HamlogDLL.HamlogClose(0, 0);
+
+                            // 種別ごとの集計
+                            JCCCOunt = 0;
+                            JCCkazu = 0;
+                            JCGCOunt = 0;
+                            JCGkazu = 0;
+                            TOKUCOunt = 0;
+                            TOKUkazu = 0;
+
+                            foreach (var v in JCCdata.FindAll(x => x.Category == DataClassC.CategoryEnum.JCC))
+                            {
+                                JCCkazu++;
+                                if (v.CFMCount >= 1)
+                                {
+                                    JCCCOunt += 1;
+                                    KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
+                                }
+                            }
+
+                            foreach (var v in JCCdata.FindAll(x => x.Category == DataClassC.CategoryEnum.JCG))
+                            {
+                                JCGkazu++;
+                                if (v.CFMCount >= 1)
+                                {
+                                    JCGCOunt += 1;
+                                    KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
+                                }
+                            }
+
+                            foreach (var v in JCCdata.FindAll(x => x.Category == DataClassC.CategoryEnum.Toku))
+                            {
+                                TOKUkazu++;
+                                if (v.CFMCount >= 1)
+                                {
+                                    TOKUCOunt += 1;
+                                    KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
+                                }
+                            }
+
                         }
-                        else
+                        catch (TurboHamlog.HamlogDLLException e)
                         {
-                            // HDB Open失敗
-                            MessageBox.Show("失敗(HDBが開けない)");
+                            // 例外処理
+                            MessageBox.Show("失敗(" + e.Message + ")");
+
                         }
+
+                        // HDBのOpenに対するClose処理。
+                        TurboHamlog.HamlogDLL.HamlogClose(0, 0);
+                    }
+                    else
+                    {
+                        // HDB Open失敗
+                        MessageBox.Show("失敗(HDBが開けない)");
                     }
                 }
                 else
