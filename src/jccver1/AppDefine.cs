@@ -36,7 +36,7 @@ namespace jccver1
         // ******************************************************
         // 周波数帯域タイプへ分類(周波数:MHzで渡すこと)
         // ******************************************************
-        public static FrequencyEnum AnalyzeFrequery(double frequency)
+        public static FrequencyEnum AnalyzeFrequency(double frequency)
         {
             // Range limits are inclusive on both ends, so 2.0 still counts as 1.9 MHz and 30.0 as
             // 28 MHz.

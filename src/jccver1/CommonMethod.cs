@@ -285,7 +285,7 @@ namespace jccver1
 
 
                     // Frequencyの集計振り分け
-                    AppDefine.FrequencyEnum EFrequency = AppDefine.AnalyzeFrequery(h);
+                    AppDefine.FrequencyEnum EFrequency = AppDefine.AnalyzeFrequency(h);
                     // RadioWaveの集計振り分け
                     AppDefine.RadioWaveTypeEnum ERadioWave = AppDefine.ConvertRadioWaveType(hMode);
 
@@ -613,7 +613,7 @@ namespace jccver1
                                 }
 
                                 // Frequencyの集計振り分け
-                                AppDefine.FrequencyEnum EFrequency = AppDefine.AnalyzeFrequery(h);
+                                AppDefine.FrequencyEnum EFrequency = AppDefine.AnalyzeFrequency(h);
                                 // RadioWaveの集計振り分け
                                 AppDefine.RadioWaveTypeEnum ERadioWave = AppDefine.ConvertRadioWaveType(hMode);
 

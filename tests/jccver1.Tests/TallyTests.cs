@@ -142,11 +142,11 @@ namespace jccver1.Tests
         [Fact]
         public void バンドの境界とモード名()
         {
-            Assert.Equal(AppDefine.FrequencyEnum.M1d9, AppDefine.AnalyzeFrequery(2.0));
-            Assert.Equal(AppDefine.FrequencyEnum.Unknown, AppDefine.AnalyzeFrequery(2.01));
-            Assert.Equal(AppDefine.FrequencyEnum.M28, AppDefine.AnalyzeFrequery(30.0));
-            Assert.Equal(AppDefine.FrequencyEnum.M430, AppDefine.AnalyzeFrequery(430.0));
-            Assert.Equal(AppDefine.FrequencyEnum.Unknown, AppDefine.AnalyzeFrequery(0));
+            Assert.Equal(AppDefine.FrequencyEnum.M1d9, AppDefine.AnalyzeFrequency(2.0));
+            Assert.Equal(AppDefine.FrequencyEnum.Unknown, AppDefine.AnalyzeFrequency(2.01));
+            Assert.Equal(AppDefine.FrequencyEnum.M28, AppDefine.AnalyzeFrequency(30.0));
+            Assert.Equal(AppDefine.FrequencyEnum.M430, AppDefine.AnalyzeFrequency(430.0));
+            Assert.Equal(AppDefine.FrequencyEnum.Unknown, AppDefine.AnalyzeFrequency(0));
             Assert.Equal(AppDefine.RadioWaveTypeEnum.FT8, AppDefine.ConvertRadioWaveType("FT8"));
             Assert.Equal(AppDefine.RadioWaveTypeEnum.Unknown, AppDefine.ConvertRadioWaveType("ssb"));
         }
