@@ -119,8 +119,8 @@ namespace jccver1
             lblSoukei.Text = string.Format("総件数 {0}　CFM {1}　WKD {2}　コード無し {3}",
                 CommonMethod.Soukensu, CommonMethod.CFMkensu, CommonMethod.WKDkensu, CommonMethod.Jcckensu);
             lblSyubetu.Text = string.Format("JCC {0}/{1}　JCG {2}/{3}　区 {4}/{5}",
-                CommonMethod.JCCCOunt, CommonMethod.JCCkazu, CommonMethod.JCGCOunt, CommonMethod.JCGkazu,
-                CommonMethod.TOKUCOunt, CommonMethod.TOKUkazu);
+                CommonMethod.JCCCount, CommonMethod.JCCkazu, CommonMethod.JCGCount, CommonMethod.JCGkazu,
+                CommonMethod.TOKUCount, CommonMethod.TOKUkazu);
 
             lvKen.Items.Clear();
             foreach (var k in CommonMethod.KenCodeList)

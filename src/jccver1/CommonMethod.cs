@@ -32,11 +32,11 @@ namespace jccver1
         public static int Jcckensu;
         public static int CFMkensu;
         public static int WKDkensu;
-        public static int JCCCOunt;
+        public static int JCCCount;
         public static int JCCkazu;
-        public static int JCGCOunt;
+        public static int JCGCount;
         public static int JCGkazu;
-        public static int TOKUCOunt;
+        public static int TOKUCount;
         public static int TOKUkazu;
         /// <summary>
         /// 新形式対応
@@ -424,14 +424,14 @@ namespace jccver1
             }
 
             // 種別ごとの集計
-            JCCCOunt = 0;
+            JCCCount = 0;
             JCCkazu = 0;
-            JCGCOunt = 0;
+            JCGCount = 0;
             JCGkazu = 0;
-            TOKUCOunt = 0;
+            TOKUCount = 0;
             TOKUkazu = 0;
 
-            // Totals per category: kazu is the number of listed codes and COunt is how many have
+            // Totals per category: kazu is the number of listed codes and Count is how many have
             // at least one confirmation. KenCount adds every confirmed code, of all three
             // categories, to its prefecture. Every kenCode in the code list must exist in the
             // prefecture list.
@@ -440,7 +440,7 @@ namespace jccver1
                 JCCkazu++;
                 if (v.CFMCount >= 1)
                 {
-                    JCCCOunt += 1;
+                    JCCCount += 1;
                     groups.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                 }
             }
@@ -450,7 +450,7 @@ namespace jccver1
                 JCGkazu++;
                 if (v.CFMCount >= 1)
                 {
-                    JCGCOunt += 1;
+                    JCGCount += 1;
                     groups.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                 }
             }
@@ -460,7 +460,7 @@ namespace jccver1
                 TOKUkazu++;
                 if (v.CFMCount >= 1)
                 {
-                    TOKUCOunt += 1;
+                    TOKUCount += 1;
                     groups.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                 }
             }
@@ -750,11 +750,11 @@ namespace jccver1
 
 
                             // 種別ごとの集計
-                            JCCCOunt = 0;
+                            JCCCount = 0;
                             JCCkazu = 0;
-                            JCGCOunt = 0;
+                            JCGCount = 0;
                             JCGkazu = 0;
-                            TOKUCOunt = 0;
+                            TOKUCount = 0;
                             TOKUkazu = 0;
 
                             foreach (var v in JCCdata.FindAll(x => x.Category == DataClassC.CategoryEnum.JCC))
@@ -762,7 +762,7 @@ namespace jccver1
                                 JCCkazu++;
                                 if (v.CFMCount >= 1)
                                 {
-                                    JCCCOunt += 1;
+                                    JCCCount += 1;
                                     KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                                 }
                             }
@@ -772,7 +772,7 @@ namespace jccver1
                                 JCGkazu++;
                                 if (v.CFMCount >= 1)
                                 {
-                                    JCGCOunt += 1;
+                                    JCGCount += 1;
                                     KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                                 }
                             }
@@ -782,7 +782,7 @@ namespace jccver1
                                 TOKUkazu++;
                                 if (v.CFMCount >= 1)
                                 {
-                                    TOKUCOunt += 1;
+                                    TOKUCount += 1;
                                     KenCodeList.Find(x => x.parentCode == v.kenCode).KenCount += 1;
                                 }
                             }

@@ -64,8 +64,8 @@ namespace jccver1.Tests
             Assert.Equal(1, CommonMethod.Jcckensu);
             Assert.Equal(3, CommonMethod.CFMkensu);
             Assert.Equal(2, CommonMethod.WKDkensu);
-            Assert.Equal(new[] { 2, 47, 0, 0, 1, 23 }, new[] { CommonMethod.JCCCOunt, CommonMethod.JCCkazu,
-                CommonMethod.JCGCOunt, CommonMethod.JCGkazu, CommonMethod.TOKUCOunt, CommonMethod.TOKUkazu });
+            Assert.Equal(new[] { 2, 47, 0, 0, 1, 23 }, new[] { CommonMethod.JCCCount, CommonMethod.JCCkazu,
+                CommonMethod.JCGCount, CommonMethod.JCGkazu, CommonMethod.TOKUCount, CommonMethod.TOKUkazu });
             Assert.Equal(new[] { "1001", "100105", "2501", "2001" }, CommonMethod.JCCdata.Take(4).Select(x => x.code));
             Assert.Equal(new[] { 1, 1 }, new[] { Code("2501").CFMCount, Code("2001").WKDCount });
 
