@@ -16,7 +16,7 @@ namespace jccver1
     {
         // 各種データ
         public static List<DataClassC> JCCdata = new List<DataClassC>();       // 全データ
-        public static List<DataClass2> Qsrset = new List<DataClass2>();         // QSL判定データ
+        public static List<DataClass2> Qslset = new List<DataClass2>();         // QSL判定データ
         public static List<DataGroupClass> KenCodeList = new List<DataGroupClass>(); // 地域群データ
         public static List<GunName> Gunset = new List<GunName>();               // 郡名称データ
 
@@ -53,9 +53,9 @@ namespace jccver1
             // instead of adding to an earlier run.
             KenCodeList = Kencodemake();
             JCCdata = Jccmake();
-            Qsrset = QslmakeC();
+            Qslset = QslmakeC();
             Bunrui();
-            matome(JCCdata, Qsrset, KenCodeList);
+            matome(JCCdata, Qslset, KenCodeList);
             return;
         }
 
@@ -85,12 +85,12 @@ namespace jccver1
 
             KenCodeList = Kencodemake();
             JCCdata = Jccmake();
-            Qsrset = QslmakeH();
+            Qslset = QslmakeH();
             Bunrui();
 
 
 
-            Htcall(JCCdata, Qsrset, KenCodeList);
+            Htcall(JCCdata, Qslset, KenCodeList);
 
         }
 
@@ -233,9 +233,9 @@ namespace jccver1
         /// LogList.csvの集計
         /// </summary>
         /// <param name="JCCdata"></param>
-        /// <param name="Qsrset"></param>
+        /// <param name="Qslset"></param>
         /// <param name="groups"></param>
-        public static void matome(List<DataClassC> JCCdata, List<DataClass2> Qsrset, List<DataGroupClass> groups)
+        public static void matome(List<DataClassC> JCCdata, List<DataClass2> Qslset, List<DataGroupClass> groups)
         {
 
             using (StreamReader reader = new StreamReader("LogList.csv", Encoding.GetEncoding("shift_jis")))
@@ -311,7 +311,7 @@ namespace jccver1
                         var countdata = tempdata.Counts.Find(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave);
 
                         // QSL記号の参照
-                        var flgdata = Qsrset.Find(x => x.Kigo == hQsl);
+                        var flgdata = Qslset.Find(x => x.Kigo == hQsl);
                         if (flgdata != null)
                         {
                             // QSLの記号の確認とフラグ立て
@@ -369,7 +369,7 @@ namespace jccver1
                                 var countdata2 = tempdata2.Counts.Find(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave);
 
                                 // QSL記号の参照
-                                var flgdata2 = Qsrset.Find(x => x.Kigo == hQsl);
+                                var flgdata2 = Qslset.Find(x => x.Kigo == hQsl);
                                 if (flgdata2 != null)
                                 {
                                     // QSLの記号の確認とフラグ立て
@@ -546,7 +546,7 @@ namespace jccver1
         /// the set data file path. This method does not call Bunrui, so LoadDataTH must run it
         /// first.
         /// </summary>
-        public static void Htcall(List<DataClassC> JCCdata, List<DataClass2> Qsrset, List<DataGroupClass> KenCodeList)
+        public static void Htcall(List<DataClassC> JCCdata, List<DataClass2> Qslset, List<DataGroupClass> KenCodeList)
         {
             //データ詳査部分
 
@@ -636,7 +636,7 @@ namespace jccver1
 
 
                                     // QSL記号の参照
-                                    var flgdata = Qsrset.Find(x => x.Kigo == hQsl);
+                                    var flgdata = Qslset.Find(x => x.Kigo == hQsl);
                                     if (flgdata != null)
                                     {
                                         // QSLの記号の確認とフラグ立て
@@ -694,7 +694,7 @@ namespace jccver1
                                             var countdata2 = tempdata2.Counts.Find(t => t.EFrequency == EFrequency && t.ERadioWaveType == ERadioWave);
 
                                             // QSL記号の参照
-                                            var flgdata2 = Qsrset.Find(x => x.Kigo == hQsl);
+                                            var flgdata2 = Qslset.Find(x => x.Kigo == hQsl);
                                             if (flgdata2 != null)
                                             {
                                                 // QSLの記号の確認とフラグ立て
