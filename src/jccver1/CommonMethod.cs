@@ -27,7 +27,7 @@ namespace jccver1
         public static bool hamlogdll_ok = false;
 
 
-        // 集計結果（変数名は既存のまま）
+        // 集計結果
         public static int Soukensu;
         public static int Jcckensu;
         public static int CFMkensu;
