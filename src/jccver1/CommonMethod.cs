@@ -70,11 +70,11 @@ namespace jccver1
                 return;
             }
 
-            // Init returning 0 is the success case checked here. Any other value, or a missing
+            // Only SUCCESS from Init sets hamlogdll_ok. Any other value, or a missing
             // DLL, leaves hamlogdll_ok unchanged, and Htcall then says the DLL is not usable.
             try
             {
-                if (TurboHamlog.HamlogDLL.Init() == 0)
+                if (TurboHamlog.HamlogDLL.Init() == TurboHamlog.HamlogDLL.SUCCESS)
                 {
                     hamlogdll_ok = true;
                 }
@@ -571,7 +571,7 @@ namespace jccver1
                 if (ChizForm.datafile_path != "")
                 {
                     // HDBを開く
-                    if (TurboHamlog.HamlogDLL.HamlogOpen(0, ChizForm.datafile_path, 0) == 0)
+                    if (TurboHamlog.HamlogDLL.HamlogOpen(0, ChizForm.datafile_path, 0) == TurboHamlog.HamlogDLL.SUCCESS)
                     {
                         try
                         {
